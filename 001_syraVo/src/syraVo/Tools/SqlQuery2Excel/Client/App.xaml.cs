@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace syraVo.Tools.SqlQuery2Excel.Client
+{
+    public partial class App : Application
+    {
+    }
+}
