@@ -26,7 +26,7 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
 {
     public static class HighlightingLoader
     {
-        public const string Namespace = "http://icsharpcode.net/sharpdevelop/syntaxdefinition/2008";
+        private const string Namespace = "http://icsharpcode.net/sharpdevelop/syntaxdefinition/2008";
 
         /// <summary>
         /// Reads the whole definition, so malformed XML throws, and refuses a root other than
