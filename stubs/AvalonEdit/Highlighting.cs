@@ -2,7 +2,6 @@
 // it reads an XSHD definition and keeps its name; the stand-in editor draws no colours.
 using System.IO;
 using System.Xml;
-using ICSharpCode.AvalonEdit.Highlighting;
 
 namespace ICSharpCode.AvalonEdit.Highlighting
 {
