@@ -66,6 +66,7 @@ namespace SqlQuery2Excel.Tests
         {
             Storage.Instance.SaveProject(NewProject("Sales"));
             Assert.Equal("Sales", Storage.Instance.Get("SALES").Name);
+            Assert.Equal("dd.MM.yyyy HH:mm", Storage.Instance.Get("SALES").CboDateFormat);
 
             Storage.Instance.SaveProject(NewProject("SALES"));
             Storage.Instance.LoadProjects();

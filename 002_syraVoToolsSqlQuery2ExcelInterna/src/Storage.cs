@@ -105,6 +105,7 @@ namespace syraVo.Tools.SqlQuery2Excel.InternalStorage
                     Name = Functions.Instance.Decrypt(item.Name),
                     SqlQuery = Functions.Instance.Decrypt(item.SqlQuery),
                     ConnectionString = Functions.Instance.Decrypt(item.ConnectionString),
+                    CboDateFormat = item.CboDateFormat
                 };
             }
 
