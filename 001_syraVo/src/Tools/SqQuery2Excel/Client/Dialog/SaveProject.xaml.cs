@@ -37,7 +37,7 @@ namespace Tools.SqQuery2Excel.Client.Dialog
         private void BtnOK_Click(object sender, RoutedEventArgs e)
         {
             // The name is trimmed before the lookup and before it is stored.
-            if (!string.IsNullOrEmpty(txtSaveAs.Text))
+            if (!string.IsNullOrEmpty(txtSaveAs.Text.Trim()))
             {
                 // A new name is accepted without asking. An existing one needs confirmation, and
                 // answering No keeps the dialog open.
@@ -71,9 +71,12 @@ namespace Tools.SqQuery2Excel.Client.Dialog
         private void LstProjects_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Selecting an entry copies its name into the box, so OK then overwrites that project
-            // after confirmation.
+            // after confirmation. Clearing the selection leaves the box as it is.
             Project project = lstProjects.SelectedItem as Project;
-            txtSaveAs.Text = project.Name;
+            if (project != null)
+            {
+                txtSaveAs.Text = project.Name;
+            }
         }
 
         private void TxtFilter_KeyDown(object sender, KeyEventArgs e)
