@@ -114,7 +114,8 @@ namespace syraVo.Tools.SqlQuery2Excel.Client
 
                 if (dialog.ShowDialog() == true)
                 {
-                    // The wait cursor is set back after the export and in both catch blocks.
+                    // The wait cursor is set back after the export, when no rows come back and in
+                    // both catch blocks.
                     this.Cursor = Cursors.Wait;
 
                     using (SqlConnection connection = new SqlConnection(txtConStr.Text.Trim()))
@@ -128,8 +129,8 @@ namespace syraVo.Tools.SqlQuery2Excel.Client
                             adapter.Fill(table);
                             int rowCount = table.Rows.Count;
 
-                            // With zero rows no file is saved, but the steps after the connection
-                            // block still run.
+                            // With zero rows no file is saved, so neither success is reported nor
+                            // a file opened.
                             if (table.Rows != null && rowCount > 0)
                             {
                                 using (ExcelPackage package = new ExcelPackage())
@@ -177,6 +178,12 @@ namespace syraVo.Tools.SqlQuery2Excel.Client
 
                                     package.SaveAs(new FileInfo(dialog.FileName));
                                 }
+                            }
+                            else
+                            {
+                                this.Cursor = Cursors.Arrow;
+                                Log.Info("No data", "The query returned no rows; no Excel file was created.");
+                                return;
                             }
                         }
 
