@@ -79,7 +79,7 @@ namespace Tools.SqQuery2Excel.Client.Dialog
             }
         }
 
-        private void TxtFilter_KeyDown(object sender, KeyEventArgs e)
+        private void TxtSaveAs_KeyDown(object sender, KeyEventArgs e)
         {
             // Enter does nothing while the box is empty. BtnOK_Click does not read its arguments,
             // so null is passed.
