@@ -89,7 +89,7 @@ namespace Tools.SqQuery2Excel.Client.Dialog
         private void BtnOK_Click(object sender, RoutedEventArgs e)
         {
             // OK with no selection gives null, the same as Cancel.
-            SelectedProject = lstProjects.SelectedItem != null ? lstProjects.SelectedItem as Project : null;
+            SelectedProject = lstProjects.SelectedItem as Project;
             Close();
         }
 
