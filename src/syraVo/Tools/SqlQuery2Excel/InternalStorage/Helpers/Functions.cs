@@ -55,7 +55,7 @@ namespace syraVo.Tools.SqlQuery2Excel.InternalStorage.Helpers
         {
             // Reverses Encrypt with the same entropy and scope. Only the same Windows user can
             // read the data; text that isn't valid Base64 or wasn't protected this way throws.
-            return Encoding.Unicode.GetString(ProtectedData.Unprotect(Convert.FromBase64String(messageToDecrypt), this.key, DataProtectionScope.CurrentUser));
+            return Encoding.Unicode.GetString(ProtectedData.Unprotect(Convert.FromBase64String(messageToDecrypt), this.entropy, DataProtectionScope.CurrentUser));
         }
 
 
@@ -70,7 +70,7 @@ namespace syraVo.Tools.SqlQuery2Excel.InternalStorage.Helpers
         {
             // UTF-16 bytes are protected for the current user, then Base64-encoded so they fit in
             // the XML file.
-            return Convert.ToBase64String(ProtectedData.Protect(Encoding.Unicode.GetBytes(messageToEncrypt), this.key, DataProtectionScope.CurrentUser));
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.Unicode.GetBytes(messageToEncrypt), this.entropy, DataProtectionScope.CurrentUser));
         }
 
 
@@ -147,7 +147,7 @@ namespace syraVo.Tools.SqlQuery2Excel.InternalStorage.Helpers
         /// <summary>
         /// Additional entropy for the encryption
         /// </summary>
-        private byte[] key
+        private byte[] entropy
         {
             // The same bytes must go to Protect and Unprotect; changing them makes all stored
             // projects unreadable.
